@@ -24,4 +24,9 @@ public class AppDelegateBase : MonoBehaviour {
 	protected internal virtual void ApplicationBecomeActive() {}
 	// Application goes to background
 	protected internal virtual void ApplicationResignActive() {}
+
+	// The engine's messages reach the handlers above
+	void Start() { ApplicationInit(); }
+	void OnApplicationPause(bool paused) { IsActive = !paused; if (paused) ApplicationResignActive(); else ApplicationBecomeActive(); }
+	void OnApplicationQuit() { ApplicationQuit(); }
 }

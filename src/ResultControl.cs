@@ -134,10 +134,10 @@ public class ResultControl : KGUI
         
         if (UnityFacebook.Instance.User != null)
         {
-            // The score is set only for a logged-in user, but SetScores is called either way.
+            // The score is set and posted only once the user is loaded.
             UnityFacebook.Instance.User.Score = GameSession.Current.Turns;
+            UnityFacebook.Instance.SetScores();
         }
-        UnityFacebook.Instance.SetScores();
 
         // Прогресс
         Player.RealPlayer.SaveToFile();

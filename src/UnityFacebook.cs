@@ -76,6 +76,8 @@ public class UnityFacebook : MonoBehaviour
 {
    private static UnityFacebook _instance = null;
    public static readonly Vector2 DefaultIconSize = new Vector2(75f, 75f);
+   // Base address of the Graph API
+   public static string GraphApiUrl = "https://graph.facebook.com/v2.2";
    public static UnityFacebook Instance
    {
       get
@@ -86,6 +88,7 @@ public class UnityFacebook : MonoBehaviour
          {
             GameObject FB = new GameObject("Facebook");
             _instance = FB.AddComponent<SdkFacebook>();
+            DontDestroyOnLoad(FB);
          }
          return _instance;
       }
@@ -152,19 +155,19 @@ public class UnityFacebook : MonoBehaviour
       if (args == null || args == string.Empty)
       {
          result = HTTP.GET(
-             string.Format("https://graph.facebook.com/v2.2/{0}?access_token={1}", func, AccessToken));
+             string.Format("{0}/{1}?access_token={2}", GraphApiUrl, func, AccessToken));
       }
       else
       {
          result = HTTP.GET(
-             string.Format("https://graph.facebook.com/v2.2/{0}?{1}&access_token={2}", func, args, AccessToken));
+             string.Format("{0}/{1}?{2}&access_token={3}", GraphApiUrl, func, args, AccessToken));
       }
       return result;
    }
 
    private WWW CreatePostRequest(string func, Dictionary<string, string> args)
    {
-      return HTTP.POST(string.Format("https://graph.facebook.com/v2.2/{0}?access_token={1}", func, AccessToken), args);
+      return HTTP.POST(string.Format("{0}/{1}?access_token={2}", GraphApiUrl, func, AccessToken), args);
    }
 
    /// <summary>

@@ -1,5 +1,7 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
+using FlurryAnalytics;
 
 namespace Alpha.Bindings
 {
@@ -9,9 +11,6 @@ namespace Alpha.Bindings
 		// Use this property for debugging/testing purpose
 		public static bool Enabled {
 			get {
-				// The getter resets _enabled to false on every read, so Enabled always returns
-				// false whatever was set before.
-				_enabled = false;
 				if (!_inited) {
 					Debug.Log("Before using Flurry you should call Init with application Id");
 				}
@@ -31,6 +30,7 @@ namespace Alpha.Bindings
 			}
 
 			_inited = true;
+			FlurryAgent.StartSession(appId);
 		}
 		#region private
 		enum EventType
@@ -44,11 +44,24 @@ namespace Alpha.Bindings
 		static bool _enabled = true;
 
 		/// <summary>
-		/// Every public LogEvent, BeginTimedEvent and EndTimedEvent overload lands here, and the
-		/// body is empty, so nothing is sent.
+		/// Every public LogEvent, BeginTimedEvent and EndTimedEvent overload lands here; data holds
+		/// key, value pairs.
 		/// </summary>
 		static void LogEvent(string eventId, EventType eventType, params string[] data)
 		{
+			if (!Enabled) {
+				return;
+			}
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			for (int i = 0; data != null && i + 1 < data.Length; i += 2) {
+				parameters[data[i]] = data[i + 1];
+			}
+			if (eventType == EventType.EndTimed) {
+				FlurryAgent.EndTimedEvent(eventId, parameters);
+			}
+			else {
+				FlurryAgent.LogEvent(eventId, parameters, eventType == EventType.BeginTimed);
+			}
 		}
 
 		#endregion
@@ -105,12 +118,18 @@ namespace Alpha.Bindings
 		/// <param name="errorName">Error name (Group)</param>
 		public static void LogError(string errorName)
 		{
+			if (Enabled) {
+				FlurryAgent.OnError(errorName, errorName);
+			}
 		}
 
 		/// Log exception
 		/// <param name="exception">Exception object</param>
 		public static void LogError(Exception exception)
 		{
+			if (Enabled) {
+				FlurryAgent.OnError(exception.GetType().Name, exception.Message);
+			}
 		}
 
 		#endregion
