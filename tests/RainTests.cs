@@ -33,9 +33,8 @@ public class RainTests
         rain.SetSfx(new AudioClip());
         Assert.Equal(Color.black, rain.Particle.startColor);
         Assert.True(sound.isPlaying);
-        Host.Run(3.1f);
+        Assert.True(Host.Until(() => Active().Count > 0, 3.1f));
         Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<Droplet>().Length);
-        Assert.NotEmpty(Active());
         foreach (Droplet droplet in Active())
         {
             Assert.InRange(droplet.transform.position.x, 64, 1136 - 64);

@@ -62,11 +62,6 @@ namespace UnityEngine
         {
             return new Vector3(v.x * d, v.y * d, v.z * d);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z);
-        }
     }
 
     public struct Color
@@ -144,11 +139,6 @@ namespace UnityEngine
         public static float Max(float a, float b)
         {
             return Math.Max(a, b);
-        }
-
-        public static float Min(float a, float b)
-        {
-            return Math.Min(a, b);
         }
 
         public static float Clamp(float value, float min, float max)

@@ -98,10 +98,6 @@ namespace UnityEngine
         private bool _active = true;
         private readonly Transform _transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -198,18 +194,6 @@ namespace UnityEngine
             {
                 Host.Send(component, methodName);
             }
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in All)
-            {
-                if (go.name == name && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
         }
 
         internal GameObject Clone()
