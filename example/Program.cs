@@ -4,6 +4,7 @@
 //       --clicks MenuButton,LaterButton,CloseButton
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Alpha;
 using FacebookGraph;
 using UnityEngine;
@@ -22,6 +23,8 @@ public static class Program
         int turns = int.Parse(options["turns"]);
         int money = int.Parse(options["money"]);
 
+        // Each run is a first launch, with a data folder of its own
+        Host.SetDataPath(Path.Combine(Path.GetTempPath(), string.Format("example-{0}", Guid.NewGuid().ToString("N"))));
         using (GraphServer graph = new GraphServer(AssemblySettings.Instance.Facebook_AppID, "1"))
         {
             graph.AddUser("1", "Player", new Texture2D(75, 75).EncodeToPNG());

@@ -29,7 +29,7 @@ internal static class Game
     public static void Restart()
     {
         Host.Reset();
-        Player.ReleaseRealPlayer();
+        typeof(Player).GetField("_realPlayer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public static void StopFlurry()

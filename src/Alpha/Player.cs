@@ -27,11 +27,6 @@ namespace Alpha
             }
         }
 
-        internal static void ReleaseRealPlayer()
-        {
-            _realPlayer = null;
-        }
-
         private static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, "Player.json"); }
