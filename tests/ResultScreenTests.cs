@@ -18,6 +18,8 @@ public class ResultScreenTests
         KText share = Game.Find<KText>("ShareTitle");
         Assert.Equal(0, backing.Color.a);
         Assert.Equal(0, share.transform.localScale.x);
+        Game.Click("MenuButton");
+        Assert.Null(Game.Find<RateItDialog>("RateItDialog"));
 
         Host.Run(3);
         Assert.Equal(1, backing.Color.a, 3);
