@@ -14,7 +14,6 @@ public class QuestControl : MonoBehaviour
     }
 
     private static QuestControl _instance;
-    private Status _currentStatus = Status.Set;
 
     public static QuestControl Instance
     {
@@ -29,10 +28,11 @@ public class QuestControl : MonoBehaviour
         }
     }
 
+    // Kept with the player, so that the next start sees a completed quest
     public Status CurrentStatus
     {
-        get { return _currentStatus; }
-        set { _currentStatus = value; }
+        get { return (Status)Player.RealPlayer.DataRoot.GetInt32("Quest.Status", (int)Status.Set); }
+        set { Player.RealPlayer.DataRoot.SetInt32("Quest.Status", (int)value, true); }
     }
 
     private void Awake()

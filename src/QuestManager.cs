@@ -7,8 +7,8 @@ public class QuestManager : MonoBehaviour
     private static QuestManager _instance;
 
     /// <summary>
-    /// Created lazily on the scene controller; on first launch quest 27 is given directly,
-    /// otherwise the saved quest is restored.
+    /// Created lazily on the quest button's object, which is kept across level loads; on first
+    /// launch quest 27 is given directly, otherwise the saved quest is restored.
     /// </summary>
     public static QuestManager Instance
     {
@@ -16,7 +16,7 @@ public class QuestManager : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = SceneController.Instance.gameObject.AddComponent<QuestManager>();
+                _instance = QuestControl.Instance.gameObject.AddComponent<QuestManager>();
 
                 // Впервые запускаем, мы даём вот это задание! Все остальное - потом!
                 if (Player.RealPlayer.FirstLaunch)
@@ -102,6 +102,7 @@ public class QuestManager : MonoBehaviour
 
         // Помечаем, что квест был выполнен
         QuestCompleted = true;
+        QuestControl.Instance.CurrentStatus = QuestControl.Status.Completed;
 
         // Добавляем ачивку
         AchievementProgress.IncreaseBy(Player.RealPlayer.Achievements.FindAchievement("Performer"), 1);
@@ -129,6 +130,7 @@ public class QuestManager : MonoBehaviour
                 CurrentQuest.Preset();
 
             NewQuestCreated = true;
+            QuestControl.Instance.CurrentStatus = QuestControl.Status.Set;
         }
         else
         {

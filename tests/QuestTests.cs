@@ -37,6 +37,26 @@ public class QuestTests
     }
 
     [Fact]
+    public void ACompletedQuestPaysOnceAndIsReplacedAfterTheWait()
+    {
+        Game.Start();
+        new GameObject("AppDelegate").AddComponent<AppDelegate>();
+        QuestManager.Instance.CheckQuest();
+        Player.RealPlayer.TotalTurns = 10;
+        QuestManager.Instance.CheckQuest();
+        Assert.Equal(QuestControl.Status.Completed, QuestControl.Instance.CurrentStatus);
+        Host.Pause(true);
+
+        Game.Restart();
+        Assert.Equal(27, QuestManager.Instance.CurrentQuest.Id);
+        Assert.Equal(5, Player.RealPlayer.Consul);
+        Player.RealPlayer.NextQuestTime = DateTime.UtcNow.AddSeconds(-1);
+        Host.Step(1);
+        Assert.Equal(QuestControl.Status.Set, QuestControl.Instance.CurrentStatus);
+        Assert.Equal(1, Game.Logged("Creating new quest..."));
+    }
+
+    [Fact]
     public void ASavedQuestComesBackWithItsValues()
     {
         Game.Start();

@@ -72,6 +72,7 @@ public class ResultButtonsTests
     {
         Settle(true, false);
         Game.Click("AgainButton");
+        QuestManager quests = QuestManager.Instance;
         AudioSource sfx = SoundManager.Instance.gameObject.GetComponents<AudioSource>()[0];
         Assert.Equal("ui_click_play", sfx.clip.name);
         Assert.Equal(0, GameSession.Current.Turns);
