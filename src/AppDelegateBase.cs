@@ -27,6 +27,12 @@ public class AppDelegateBase : MonoBehaviour {
 
 	// The engine's messages reach the handlers above
 	void Start() { ApplicationInit(); }
-	void OnApplicationPause(bool paused) { IsActive = !paused; if (paused) ApplicationResignActive(); else ApplicationBecomeActive(); }
+	void OnApplicationPause(bool paused) {
+		IsActive = !paused;
+		if (paused)
+			ApplicationResignActive();
+		else
+			ApplicationBecomeActive();
+	}
 	void OnApplicationQuit() { ApplicationQuit(); }
 }

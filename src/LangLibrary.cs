@@ -32,17 +32,13 @@ public static class LangLibrary
     }
 
     /// <summary>
-    /// Picks the text for the number's form: one for 1, 21, 31 (not 11); few for 2-4, 22-24 (not
-    /// 12-14); many for the rest.
+    /// Picks the text for the number's form in the strings' language, English: one for 1, many
+    /// for the rest (English has no few form).
     /// </summary>
     public static string GetNumeral(int number, string one, string few, string many)
     {
-        int units = number % 10;
-        int tens = number % 100;
-        if (units == 1 && tens != 11)
+        if (number == 1)
             return GetText(one);
-        if (units >= 2 && units <= 4 && (tens < 12 || tens > 14))
-            return GetText(few);
         return GetText(many);
     }
 }

@@ -22,9 +22,12 @@ public class StackPanel : KGUI
         return _children[index];
     }
 
+    // The child keeps its local position, on the panel's plane.
     public void AddChild(KGUI child)
     {
+        Vector3 position = child.transform.localPosition;
         child.transform.parent = transform;
+        child.transform.localPosition = position;
         _children.Add(child);
     }
 

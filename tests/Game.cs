@@ -61,11 +61,13 @@ internal static class Game
         graph.AddUser("1", "Ann", new Texture2D(75, 75).EncodeToPNG());
         graph.AddUser("2", "Bob", new Texture2D(75, 75).EncodeToPNG());
         graph.AddUser("3", "Cid", null);
+        graph.AddUser("4", "Dan", null);
         graph.AddFriends("1", "2");
         graph.AddFriends("1", "3");
         graph.SetScore(app, "2", 50);
         graph.SetScore(app, "1", 30);
         graph.SetScore(app, "3", 10);
+        graph.SetScore(app, "4", 500);
         UnityFacebook.GraphApiUrl = graph.Url;
         return graph;
     }

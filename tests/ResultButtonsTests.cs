@@ -81,6 +81,9 @@ public class ResultButtonsTests
         Host.Run(1);
         Assert.Equal(1, QuestControl.Instance.GetComponent<Renderer>().material.color.a, 3);
         Assert.Equal("Gameplay", Application.loadedLevelName);
+        Assert.Same(quests, QuestManager.Instance);
+        Assert.Equal(1, Game.Logged("Creating new quest..."));
+        Assert.True(SceneController.Instance.TouchEnabled);
     }
 
     [Fact]

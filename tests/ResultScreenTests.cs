@@ -17,6 +17,8 @@ public class ResultScreenTests
         RectMesh backing = Game.Find<RectMesh>("Back");
         KText share = Game.Find<KText>("ShareTitle");
         Assert.Equal(0, backing.Color.a);
+        // The backing sits 0.1 behind the remarks, further from the camera
+        Assert.Equal(Game.Find<TextTile>("Element0").transform.position.z + 0.1f, backing.transform.position.z, 3);
         Assert.Equal(0, share.transform.localScale.x);
         Game.Click("MenuButton");
         Assert.Null(Game.Find<RateItDialog>("RateItDialog"));
@@ -123,14 +125,12 @@ public class ResultScreenTests
     }
 
     [Fact]
-    public void GetNumeralPicksOneFewOrMany()
+    public void GetNumeralPicksTheEnglishForm()
     {
         Game.Start();
-        Assert.Equal("I held power for {0} turn", LangLibrary.GetNumeral(21, "Share.ResultOne", "Share.ResultFew", "Share.ResultMany"));
-        Assert.Equal("few", LangLibrary.GetNumeral(34, "one", "few", "many"));
-        Assert.Equal("many", LangLibrary.GetNumeral(11, "one", "few", "many"));
-        Assert.Equal("many", LangLibrary.GetNumeral(13, "one", "few", "many"));
-        Assert.Equal("many", LangLibrary.GetNumeral(25, "one", "few", "many"));
+        Assert.Equal("I held power for {0} turn", LangLibrary.GetNumeral(1, "Share.ResultOne", "Share.ResultFew", "Share.ResultMany"));
+        Assert.Equal("I held power for {0} turns", LangLibrary.GetNumeral(21, "Share.ResultOne", "Share.ResultFew", "Share.ResultMany"));
+        Assert.Equal("many", LangLibrary.GetNumeral(3, "one", "few", "many"));
     }
 
     [Fact]

@@ -39,6 +39,12 @@ public class StoreTests
         PlayStore.ApprovePurchase(money.ProductId);
         Assert.True(Buy(money));
         Assert.False(Buy(money));
+
+        // An approval left unused does not reach the next start's purchase
+        PlayStore.ApprovePurchase(money.ProductId);
+        Game.Restart();
+        InAppPurchase.Instance.Init();
+        Assert.False(Buy(money));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the Play Store's billing service: not rebuilt. It knows only the products and
 // prices that its caller gives it, and answers every purchase unpaid, unless a test's own call has
-// approved that one purchase.
+// approved that one purchase since the game connected: a new start's connection drops what an
+// earlier one left approved.
 using System.Collections.Generic;
 
 namespace Billing
@@ -22,6 +23,7 @@ namespace Billing
 
         public static bool Connect(string publicKey)
         {
+            Approved.Clear();
             return true;
         }
 

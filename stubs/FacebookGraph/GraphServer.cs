@@ -208,7 +208,7 @@ namespace FacebookGraph
             {
                 if (edge == "scores")
                 {
-                    return new { data = Scores(id, null) };
+                    return new { data = Scores(id, null, self) };
                 }
                 throw new GraphError(404, null, string.Format("Unknown object {0}", id));
             }
@@ -227,7 +227,7 @@ namespace FacebookGraph
                 case "scores":
                     if (!post)
                     {
-                        return new { data = Scores(null, id) };
+                        return new { data = Scores(null, id, null) };
                     }
                     Require(self, "publish_actions");
                     SetScore(AppId, self, int.Parse(form["score"]));
@@ -253,15 +253,17 @@ namespace FacebookGraph
             }
         }
 
-        // The scores of one app, or of one user in every app, the highest first.
-        private object[] Scores(string appId, string userId)
+        // The scores of one app that a viewer sees (their own and their friends'), or of one user
+        // in every app, the highest first.
+        private object[] Scores(string appId, string userId, string viewer)
         {
             List<KeyValuePair<int, object>> entries = new List<KeyValuePair<int, object>>();
             foreach (KeyValuePair<string, Dictionary<string, int>> app in _scores)
             {
                 foreach (KeyValuePair<string, int> score in app.Value)
                 {
-                    if ((appId == null || app.Key == appId) && (userId == null || score.Key == userId))
+                    if ((appId == null || app.Key == appId) && (userId == null || score.Key == userId) &&
+                        (viewer == null || score.Key == viewer || _users[viewer].Friends.Contains(score.Key)))
                     {
                         entries.Add(new KeyValuePair<int, object>(score.Value, new
                         {
