@@ -91,6 +91,10 @@ public class QuestManager : MonoBehaviour
 
     public void CompleteQuest()
     {
+        // A completed quest pays once, until a new quest is set
+        if (QuestControl.Instance.CurrentStatus == QuestControl.Status.Completed)
+            return;
+
         Debug.Log("Quest completed!");
 
         // Выдаём награду

@@ -234,7 +234,8 @@ public class UnityFacebook : MonoBehaviour
             if (result.responseHeaders != null)
             {
                // The Graph API reports token and permission problems in this header.
-               string errors = result.responseHeaders["WWW-AUTHENTICATE"];
+               string errors;
+               result.responseHeaders.TryGetValue("WWW-AUTHENTICATE", out errors);
                if (errors != null && errors != string.Empty)
                {
                   if (errors.Contains("invalid_token"))
@@ -245,6 +246,7 @@ public class UnityFacebook : MonoBehaviour
                      Login(Permissions, () => { fbClosed = true; });
                      while (!fbClosed) yield return null;
                      callBack(ErrorResult.RetryAction);
+                     yield break;
                   }
                   else if (errors.Contains("insufficient_scope"))
                   {
@@ -258,9 +260,12 @@ public class UnityFacebook : MonoBehaviour
                      Login(missed, () => { fbClosed = true; });
                      while (!fbClosed) yield return null;
                      callBack(ErrorResult.RetryAction);
+                     yield break;
                   }
                }
             }
+            // Any other failure is not recovered by signing in again.
+            callBack(ErrorResult.FatalError);
          }
          else
          {

@@ -21,7 +21,9 @@ public class FacebookTests
             bool? posted = null;
             bool? friendsAllowed = null;
             bool? likesAllowed = null;
+            FBUserData nobody = new FBUserData();
             facebook.GetUserData(user => me = user);
+            facebook.GetUserData(user => nobody = user, "nobody");
             facebook.GetUserPicture(texture => picture = texture, "me", 75, 75);
             facebook.GetFriends(users => friends = users);
             facebook.GetScores(score => myScore = score);
@@ -30,7 +32,7 @@ public class FacebookTests
             facebook.CheckPermission("user_likes", allowed => likesAllowed = allowed);
             facebook.UpdateSelfUserData();
             facebook.UpdateLeaderUserData();
-            Assert.True(Host.Until(() => likesAllowed != null && facebook.Leader != null && facebook.Leader.Picture != null && facebook.User != null && facebook.User.Score > 0, 5));
+            Assert.True(Host.Until(() => likesAllowed != null && nobody == null && facebook.Leader != null && facebook.Leader.Picture != null && facebook.User != null && facebook.User.Score > 0, 5));
 
             Assert.Equal("Ann", me.Name);
             Assert.Equal(75, picture.width);

@@ -34,6 +34,8 @@ public class QuestTests
         Assert.Equal(5, player.Consul);
         Assert.Equal(1, player.Achievements.FindAchievement("Performer").Value);
         AssertAbout(DateTime.UtcNow.AddDays(1), player.NextQuestTime);
+        quests.CheckQuest();
+        Assert.Equal(5, player.Consul);
     }
 
     [Fact]
