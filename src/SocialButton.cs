@@ -56,6 +56,7 @@ public class SocialButton : KSimpleButton
 				}
 				
 				Destroy(_waitingIndicator.gameObject);
+				_waitingIndicator = null;
 				
 				State = KButton.KButtonState.Normal;
 			}

@@ -40,9 +40,9 @@ namespace Alpha.Bindings
 
 		protected void Awake()
 		{
-			// _instance is not assigned here; only Instance sets it, so a Fyber placed in a scene
-			// stays unregistered until Instance is read.
+			// The first Fyber registers itself, so a later one is refused.
 			if (_instance == null) {
+				_instance = this;
 				DontDestroyOnLoad(gameObject);
 				SponsorPayPluginMonoBehaviour pluginBehaviour = FindObjectOfType<SponsorPayPluginMonoBehaviour>();
 				if (pluginBehaviour == null) {
@@ -306,9 +306,10 @@ namespace Alpha.Bindings
 					ShowInterstitial();
 				}
 				else {
-					// With a pending show, no offers is reported through the error path, which
-					// resolves the callbacks as Error.
-					OnInterstitialStatusErrorReceived("ERROR_NA");
+					// With a pending show, no offers is reported as "ERROR_NA", so waiting
+					// callbacks get NotAvailable.
+					_interstitialAutoshow = false;
+					OnInterstitialStatusCloseReceived("ERROR_NA");
 				}
 			}
 		}
@@ -436,6 +437,7 @@ namespace Alpha.Bindings
 				}
 				else {
 					// Reported as "ERROR_NA", so waiting callbacks get NotAvailable.
+					_videoAutoshow = false;
 					OnBrandEngageResultReceived("ERROR_NA");
 				}
 			}

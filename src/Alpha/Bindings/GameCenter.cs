@@ -89,8 +89,9 @@ namespace Alpha.Bindings
 
 		protected override void Awake() 
 		{
-			// As with Fyber, Awake does not set _instance; only Instance does.
+			// As with Fyber, the first GameCenter registers itself, so a later one is refused.
 			if (_instance == null) {
+				_instance = this;
 				base.Awake();
 				DontDestroyOnLoad(gameObject);
 			}
