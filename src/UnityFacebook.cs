@@ -86,9 +86,9 @@ public class UnityFacebook : MonoBehaviour
          // base class is never instantiated here.
          if (_instance == null)
          {
-            GameObject FB = new GameObject("Facebook");
-            _instance = FB.AddComponent<SdkFacebook>();
-            DontDestroyOnLoad(FB);
+            GameObject facebookObject = new GameObject("Facebook");
+            _instance = facebookObject.AddComponent<SdkFacebook>();
+            DontDestroyOnLoad(facebookObject);
          }
          return _instance;
       }
@@ -526,7 +526,7 @@ public class UnityFacebook : MonoBehaviour
 
       // The score is always posted to me/scores, whatever userId is.
       StartCoroutine(
-          API(string.Format("me/scores"), args,
+          API("me/scores", args,
               res => StartCoroutine(
                         CheckErrorsAsync(res,
                                  err =>
@@ -539,7 +539,7 @@ public class UnityFacebook : MonoBehaviour
                                              SimpleJSON.JSONNode json = SimpleJSON.JSON.Parse(res.text);
                                              // Success requires a parseable body whose "success"
                                              // field is true.
-                                             callBack(json == null || !json["success"].AsBool ? false : true);
+                                             callBack(json != null && json["success"].AsBool);
                                           }
                                           break;
                                        case ErrorResult.RetryAction:
@@ -580,8 +580,8 @@ public class UnityFacebook : MonoBehaviour
                                           }
                                           for (int i = 0; i < data.Count; ++i)
                                           {
-                                             string app = data[i]["permission"];
-                                             if (!string.Equals(app, permission)) continue;
+                                             string name = data[i]["permission"];
+                                             if (!string.Equals(name, permission)) continue;
 
                                              callBack(string.Equals(data[i]["status"].Value, "granted"));
                                              return;
@@ -623,10 +623,8 @@ public class UnityFacebook : MonoBehaviour
    public void UpdateLeaderUserData()
    {
       if (!IsLoggedIn) return;
-      FBUserData[] leaders = null;
-      GetScores(res =>
+      GetScores(leaders =>
       {
-         leaders = res;
          if (leaders == null || leaders.Length == 0) return;
          Leader = leaders[0];
          // The leader object is new on each call, so its picture is fetched every time, at the
