@@ -21,7 +21,7 @@ namespace Alpha.Bindings.InAppPurchase
                     // Reuses an implementation already in the scene; otherwise creates the Android
                     // one on every platform.
                     _instance = FindObjectOfType<InAppPurchase>();
-                    if(_instance == null) _instance = new GameObject("InAppPurchaseWrapper").AddComponent<InAppPurchase_Android>() as InAppPurchase; 
+                    if(_instance == null) _instance = new GameObject("InAppPurchaseWrapper").AddComponent<InAppPurchase_Android>();
                 }
                 return _instance;
             }
