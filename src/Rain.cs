@@ -23,7 +23,7 @@ public class Rain : MonoBehaviour
     /// <summary>
     /// A fresh random value on every read, so each spawn waits between 1 and 3 seconds.
     /// </summary>
-    private float _spawnDelay
+    private float SpawnDelay
     {
         get { return Random.Range(1f, 3f); }
     }
@@ -37,7 +37,7 @@ public class Rain : MonoBehaviour
         _activeDroplets = new List<Droplet>();
         _inactiveDroplets = new List<Droplet>();
 
-        _timeToSpawn = _spawnDelay;
+        _timeToSpawn = SpawnDelay;
         _spawnNewDroplets = true;
 
         Particle = gameObject.GetComponentInChildren<ParticleSystem>();
@@ -102,7 +102,7 @@ public class Rain : MonoBehaviour
         if (_inactiveDroplets.Count == 0 || _timeToSpawn > 0)
             return;
 
-        _timeToSpawn = _spawnDelay;
+        _timeToSpawn = SpawnDelay;
 
         Droplet newDroplet = _inactiveDroplets[0];
         // Keeps a 64-unit margin from every screen edge.
