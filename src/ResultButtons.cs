@@ -91,7 +91,7 @@ public class ResultButtons : KGUI, IBackCatcher
 		_shareButton.Text = LangLibrary.GetText("Result.Share").Split(' ')[0]; // Заглушка
 		_shareButton.Load();
 		// Must come after Load, because SocialButton.Load forces a 114x114 size.
-		_shareButton.Size = new Vector3(350, 114);
+		_shareButton.Size = new Vector3(350, SocialButton.SIZE);
 		
 		
 		// Расположение всех элементов

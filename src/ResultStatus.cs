@@ -61,7 +61,7 @@ public class ResultStatus : KGUI
 			
 			return new Vector3(
 				width,
-				STATUS_ICON_SIZE + _status.Size.y + 20f + BottomOffset,
+				STATUS_ICON_SIZE + _status.Size.y + PANEL_INNER_OFFSET + BottomOffset,
 				0);
 		}
 	}
@@ -79,7 +79,7 @@ public class ResultStatus : KGUI
 
     public override void Load()
     {
-		float timesOffset = STATUS_ICON_SIZE * 0.5f;
+		float countersOffset = STATUS_ICON_SIZE * 0.5f;
         _status = new GameObject("Title").AddComponent<KText>();
         _status.transform.parent = transform;
         _status.transform.localPosition = new Vector3(0, STATUS_ICON_SIZE * 0.5f + 10f, 0);
@@ -113,14 +113,14 @@ public class ResultStatus : KGUI
         _totalTurns.TitleText = LangLibrary.GetText("Result.Turns");
         _totalTurns.Number = GameSession.Current.Turns;
         _totalTurns.Load();
-        _totalTurns.transform.localPosition = new Vector3(timesOffset + PANEL_INNER_OFFSET, 39, 0);
+        _totalTurns.transform.localPosition = new Vector3(countersOffset + PANEL_INNER_OFFSET, 39, 0);
 
         _totalMoney = new GameObject("Money").AddComponent<TitledCounter>();
         _totalMoney.transform.parent = _panel.transform;
         _totalMoney.TitleText = LangLibrary.GetText("Result.Money");
         _totalMoney.Number = Player.RealPlayer.MoneySpend;
         _totalMoney.Load();
-        _totalMoney.transform.localPosition = new Vector3(timesOffset + PANEL_INNER_OFFSET, -42, 0);
+        _totalMoney.transform.localPosition = new Vector3(countersOffset + PANEL_INNER_OFFSET, -42, 0);
 
         // Префиксные иконки
         _turnsIcon = new GameObject("TurnsIcon").AddComponent<KSprite>();
